@@ -3,8 +3,6 @@ using topMetaCore;
 using topMetaCore.algorithms;
 using System.Runtime;
 using topMetaCore.algorithms.tvns;
-using topMetaCore.algorithms.tvns.luts;
-using topMetaCore.algorithms.tvns.neighborhoods;
 
 namespace metricDimensionApp
 {
