@@ -187,7 +187,7 @@ namespace metricDimensionApp
                 // Set W[x] to that row
                 w[i] = k;
                 y[k] = true;
-                nw = i;
+                nw = i + 1;
             }
             Evaluate();
             if (bestGlobalSolution == null)
@@ -356,7 +356,7 @@ namespace metricDimensionApp
             for(int i = 0; i < restrictingSolutions.Length; i++)
             {
                 distances[i] = temp.SolutionCodeDistance(restrictingSolutions[i]);
-                mutated_indices[i] = new HashSet<int>();
+                mutated_indices[i] = DecodeToSelectedColumns(restrictingSolutions[i].SolutionCode()).ToHashSet();
             }
 
             int n = problem.NV;
@@ -474,7 +474,7 @@ namespace metricDimensionApp
         {
             //temporary clone to attempt modification of this solution
             MetricDimensionSolution temp = (MetricDimensionSolution)Copy();
-            if ( k > temp.nw)
+            if ( k > temp.nw || k > problem.NV - temp.nw)
             {
                 return false;
             }
@@ -663,17 +663,18 @@ namespace metricDimensionApp
         }
 
         /// <summary>
-        /// Counts how many members of the other w also lie in this w; both w arrays are nv long, so
-        /// this counts array slots, not only the first nw entries.
+        /// Counts how many selected indices of the other solution code also lie in this one, and
+        /// gives half the size of their symmetric difference.
         /// </summary>
         public override double SolutionCodeDistance(TargetSolution solution)
         {
             MetricDimensionSolution otherSolution = (MetricDimensionSolution)solution;
 
-            HashSet<int> hashSet = new HashSet<int>(w);
+            HashSet<int> hashSet = DecodeToSelectedColumns(SolutionCode()).ToHashSet();
+            HashSet<int> otherSet = DecodeToSelectedColumns(otherSolution.SolutionCode()).ToHashSet();
 
             int cntContained = 0;
-            foreach (int ind in otherSolution.w)
+            foreach (int ind in otherSet)
             {
                 if (hashSet.Contains(ind))
                 {
@@ -684,9 +685,9 @@ namespace metricDimensionApp
             // e.g. w = [1, 2], otherw = [2, 3]
             // FeasibilityDistance([1, 2], [2, 3]) = 2 (not same in column 1, not same in column 3)
             // cntContained = 1 - number of same
-            // distance = w.Length + w.Length - 2 * cntContained == size1 + size2 - 2 * sameCount == FeasibilitySetDifference
+            // distance = size1 + size2 - 2 * sameCount == FeasibilitySetDifference
             // 'angle' to integer
-            return (w.Length + w.Length - 2 * cntContained) / 2;
+            return (hashSet.Count + otherSet.Count - 2 * cntContained) / 2;
         }
 
         public override double DistanceNormalizer()
