@@ -371,8 +371,8 @@ namespace metricDimensionApp
                 }
                 bool found = false;
                 int x = RandomNumbers.NextInteger(n);
-                q = (x + 1) % n;
-                while (q != x)
+                q = x;
+                do
                 {
                     if (temp.y[q] == false)
                     {
@@ -381,8 +381,8 @@ namespace metricDimensionApp
                     }
 
                     int v = RandomNumbers.NextInteger(n);
-                    p = (v + 1) % n;
-                    while (p != v)
+                    p = v;
+                    do
                     {
                         if (q == p || temp.y[p])
                         {
@@ -425,13 +425,13 @@ namespace metricDimensionApp
                             break;
                         } 
                         p = (p + 1) % n;
-                    }
+                    } while (p != v);
                     if (found)
                     {
                         break;
                     }
                     q = (q + 1) % n;
-                }
+                } while (q != x);
 
                 if (found)
                 {
@@ -451,12 +451,15 @@ namespace metricDimensionApp
                 bestGlobalSolution = (MetricDimensionSolution)temp.Copy();
             }
 
-            // While the set resolves every pair, records it as the global best and drops the last
-            // member of w, so this solution ends up infeasible again.
+            // While the set resolves every pair, records it as the global best when it is no larger
+            // and drops the last member of w, so this solution ends up infeasible again.
             while (temp.nm == 0)
             {
                 double? bestValue = bestGlobalSolution.fitnessValue;
-                temp.CopyTo(bestGlobalSolution);
+                if (temp.fitnessValue <= bestValue)
+                {
+                    temp.CopyTo(bestGlobalSolution);
+                }
                 temp.y[temp.w[temp.nw - 1]] = false;
                 temp.Evaluate();
                 Console.Out.WriteLine("Setting new global solution to " + bestGlobalSolution.fitnessValue.ToString() + " previous was " + (bestValue).ToString());
@@ -533,7 +536,10 @@ namespace metricDimensionApp
             while (temp.nm == 0)
             {
                 double? bestValue = bestGlobalSolution.fitnessValue;
-                temp.CopyTo(bestGlobalSolution);
+                if (temp.fitnessValue <= bestValue)
+                {
+                    temp.CopyTo(bestGlobalSolution);
+                }
                 temp.y[temp.w[temp.nw - 1]] = false;
                 temp.Evaluate();
                 Console.Out.WriteLine("Setting new global solution to " + bestGlobalSolution.fitnessValue.ToString() + " previous was " + (bestValue).ToString());
@@ -583,14 +589,17 @@ namespace metricDimensionApp
                     nw--;
                     y[j] = false;
                     double bestValue = bestGlobalSolution.fitnessValue.Value;
-                    CopyTo(bestGlobalSolution);
-                    bestGlobalSolution.Evaluate();
+                    if (nw <= bestValue)
+                    {
+                        CopyTo(bestGlobalSolution);
+                        bestGlobalSolution.Evaluate();
+                    }
                     Console.Out.WriteLine("Best global " + bestGlobalSolution.fitnessValue + " previous was " + bestValue);
                     if (bestGlobalSolution.nm != 0)
                     {
                         Console.Out.WriteLine("GRESKA1");
                     }
-                    // After a feasible set is recorded, one more vertex is removed to look for a
+                    // After a feasible set is found, one more vertex is removed to look for a
                     // smaller set; setting nm to MaxValue makes the next swap count as an
                     // improvement.
                     y[w[nw - 1]] = false;
@@ -606,8 +615,11 @@ namespace metricDimensionApp
                     y[j] = false;
                     y[can[mincan]] = true;
                     double bestValue = bestGlobalSolution.fitnessValue.Value;
-                    CopyTo(bestGlobalSolution);
-                    bestGlobalSolution.Evaluate();
+                    if (nw <= bestValue)
+                    {
+                        CopyTo(bestGlobalSolution);
+                        bestGlobalSolution.Evaluate();
+                    }
                     Console.Out.WriteLine("Best global " + bestGlobalSolution.fitnessValue + " previous was " + bestValue);
                     if (bestGlobalSolution.nm != 0)
                     {
@@ -720,11 +732,11 @@ namespace metricDimensionApp
 
         public override double SolutionDoubleArrayDistance(double[] arr1, double[] arr2)
         {
-            HashSet<double> hashSet1 = new HashSet<double>(arr1);
-            HashSet<double> hashSet2 = new HashSet<double>(arr2);
+            HashSet<int> hashSet1 = Enumerable.Range(0, arr1.Length).Where(i => arr1[i] == 1d).ToHashSet();
+            HashSet<int> hashSet2 = Enumerable.Range(0, arr2.Length).Where(i => arr2[i] == 1d).ToHashSet();
 
             int cntContained = 0;
-            foreach (double ind in hashSet2)
+            foreach (int ind in hashSet2)
             {
                 if (hashSet1.Contains(ind))
                 {
@@ -735,9 +747,9 @@ namespace metricDimensionApp
             // e.g. w = [1, 2], otherw = [2, 3]
             // FeasibilityDistance([1, 2], [2, 3]) = 2 (not same in column 1, not same in column 3)
             // cntContained = 1 - number of same
-            // distance = w.Length + w.Length - 2 * cntContained == size1 + size2 - 2 * sameCount == FeasibilitySetDifference
+            // distance = size1 + size2 - 2 * sameCount == FeasibilitySetDifference
             // 'angle' to integer
-            return (w.Length + w.Length - 2 * cntContained) / 2;
+            return (hashSet1.Count + hashSet2.Count - 2 * cntContained) / 2;
         }
     }
 }
