@@ -44,7 +44,7 @@ namespace metricDimensionApp
 
         private MetricDimensionProblem problem;
 
-        private static new MetricDimensionSolution bestGlobalSolution;
+        private static MetricDimensionSolution bestGlobalSolution;
         private int iw2;
 
         public MetricDimensionSolution(MetricDimensionProblem targetProblem)
@@ -125,11 +125,10 @@ namespace metricDimensionApp
             }
             // Passing -1 excludes no member of w, so every chosen vertex counts.
             nm = NonSatisfiedConstraintsCount(-1);
-            feasible = nm == 0 ? true : false;
+            feasible = nm == 0;
             objectiveValue = nw;
             double p = Math.Ceiling(Math.Log10(problem.NV * problem.NV));
-            var x = Math.Pow(10, p);
-            fitnessValue = nw + nm * 1d / x;
+            fitnessValue = nw + nm / Math.Pow(10, p);
             RecalculateSolutionCode();
             return fitnessValue.Value;
         }
@@ -141,7 +140,7 @@ namespace metricDimensionApp
 
         public override double[] SolutionDoubleArray()
         {
-            return (from x in y select x == true ? 1d : 0d).ToArray();
+            return (from x in y select x ? 1d : 0d).ToArray();
         }
 
         // Solution code is a string (i1,i2,...,ik) of column indices that are used in a dimension.
@@ -462,7 +461,7 @@ namespace metricDimensionApp
                 }
                 temp.y[temp.w[temp.nw - 1]] = false;
                 temp.Evaluate();
-                Console.Out.WriteLine("Setting new global solution to " + bestGlobalSolution.fitnessValue.ToString() + " previous was " + (bestValue).ToString());
+                Console.Out.WriteLine("Setting new global solution to " + bestGlobalSolution.fitnessValue.ToString() + " previous was " + bestValue.ToString());
             }
 
             temp.CopyTo(this);
@@ -542,7 +541,7 @@ namespace metricDimensionApp
                 }
                 temp.y[temp.w[temp.nw - 1]] = false;
                 temp.Evaluate();
-                Console.Out.WriteLine("Setting new global solution to " + bestGlobalSolution.fitnessValue.ToString() + " previous was " + (bestValue).ToString());
+                Console.Out.WriteLine("Setting new global solution to " + bestGlobalSolution.fitnessValue.ToString() + " previous was " + bestValue.ToString());
             }
 
             temp.CopyTo(this);
@@ -671,7 +670,7 @@ namespace metricDimensionApp
         private IEnumerable<int> DecodeToSelectedColumns(string code)
         {
             string[] items = code.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            return items.Select(x => int.Parse(x)).ToHashSet();
+            return items.Select(x => int.Parse(x));
         }
 
         /// <summary>
@@ -712,9 +711,9 @@ namespace metricDimensionApp
         {
             // Emits one 0/1 per vertex in index order, with no trailing comma.
             StringBuilder sb = new StringBuilder();
-            for (int i = 0; i < y.Count(); i++)
+            for (int i = 0; i < y.Length; i++)
             {
-                if (y[i] is true)
+                if (y[i])
                 {
                     sb.Append("1,");
                 }
@@ -726,7 +725,7 @@ namespace metricDimensionApp
             }
 
             // remove last comma
-            sb = sb.Remove(sb.Length - 1, 1);
+            sb.Remove(sb.Length - 1, 1);
             return sb.ToString();
         }
 
