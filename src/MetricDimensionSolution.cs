@@ -45,7 +45,7 @@ namespace metricDimensionApp
         private MetricDimensionProblem problem;
 
         private static MetricDimensionSolution bestGlobalSolution;
-        private int iw2;
+        private int skippedIndex;
 
         public MetricDimensionSolution(MetricDimensionProblem targetProblem)
         {
@@ -202,7 +202,7 @@ namespace metricDimensionApp
             int v1, v2;
             int m = 0;
             //Ovde se odredjuje da li je odabrani niz w resenje problema
-            iw2 = iw;
+            skippedIndex = iw;
             //Sortiraj kolone po vrednostima d[ks[j],w[i]]
             for (i = 0; i < problem.NV; i++)
             {
@@ -281,7 +281,7 @@ namespace metricDimensionApp
             int i, j, j1, s;
             int m = 0;
             //Ovde se odredjuje da li je odabrani niz w resenje problema
-            iw2 = iw;
+            skippedIndex = iw;
             //Sortiraj kolone po vrednostima d[ks[j],w[i]]
             for (i = 0; i < problem.NV; i++)
             {
@@ -310,14 +310,14 @@ namespace metricDimensionApp
         }
 
         /// <summary>
-        /// Lexicographic comparison of distance vectors over w, skipping position iw2, which the
-        /// callers set before sorting.
+        /// Lexicographic comparison of distance vectors over w, skipping position skippedIndex,
+        /// which the callers set before sorting.
         /// </summary>
         private int SortSV(int a, int b)
         {
             for (int i = 0; i < nw; i++)
             {
-                if (i != iw2)
+                if (i != skippedIndex)
                 {
                     double value1 = problem.D[a, w[i]];
                     double value2 = problem.D[b, w[i]];
@@ -350,12 +350,12 @@ namespace metricDimensionApp
             }
 
             double[] distances = new double[restrictingSolutions.Length];
-            double[] max_distances = new double[restrictingSolutions.Length];
-            HashSet<int>[] mutated_indices = new HashSet<int>[restrictingSolutions.Length];
+            double[] swappedDistances = new double[restrictingSolutions.Length];
+            HashSet<int>[] restrictingIndices = new HashSet<int>[restrictingSolutions.Length];
             for(int i = 0; i < restrictingSolutions.Length; i++)
             {
                 distances[i] = temp.SolutionCodeDistance(restrictingSolutions[i]);
-                mutated_indices[i] = DecodeToSelectedColumns(restrictingSolutions[i].SolutionCode()).ToHashSet();
+                restrictingIndices[i] = DecodeToSelectedColumns(restrictingSolutions[i].SolutionCode()).ToHashSet();
             }
 
             int n = problem.NV;
@@ -391,32 +391,32 @@ namespace metricDimensionApp
 
                         for (int j = 0; j < distances.Length; j++)
                         {
-                            max_distances[j] = distances[j];
+                            swappedDistances[j] = distances[j];
                         }
 
 
-                        for(int j = 0; j < mutated_indices.Length; j++)
+                        for(int j = 0; j < restrictingIndices.Length; j++)
                         {
-                            HashSet<int> curr = mutated_indices[j];
+                            HashSet<int> curr = restrictingIndices[j];
                             if (curr.Contains(q))
                             {
-                                max_distances[j] += 0.5;
+                                swappedDistances[j] += 0.5;
                             } else
                             {
-                                max_distances[j] -= 0.5;
+                                swappedDistances[j] -= 0.5;
                             }
 
                             if (curr.Contains(p))
                             {
-                                max_distances[j] -= 0.5;
+                                swappedDistances[j] -= 0.5;
                             } else
                             {
-                                max_distances[j] += 0.5;
+                                swappedDistances[j] += 0.5;
                             }
                         }
 
-                        double mx = max_distances.Max();
-                        double mn = max_distances.Min();
+                        double mx = swappedDistances.Max();
+                        double mn = swappedDistances.Min();
 
                         if (mx <= k && mn > 0)
                         {
@@ -571,7 +571,7 @@ namespace metricDimensionApp
             // Takvo resenje se prihvata i ponavlja da se prolazi iz pocetka
 
             int i, j;
-            bool po = false;
+            bool changed = false;
 
             //  Za svako resenje u trenutnom w vadi se svakako
             //  I onda se dobija da nije resenje, te u w ulazi neko iz candidata
@@ -583,7 +583,7 @@ namespace metricDimensionApp
                 j = w[i];
                 if (NonSatisfiedConstraintsCount(i) == 0)
                 {
-                    po = true;
+                    changed = true;
                     w[i] = w[nw - 1];
                     nw--;
                     y[j] = false;
@@ -609,7 +609,7 @@ namespace metricDimensionApp
                 }
                 else if (canm[mincan] == 0)
                 {
-                    po = true;
+                    changed = true;
                     w[i] = can[mincan];
                     y[j] = false;
                     y[can[mincan]] = true;
@@ -633,7 +633,7 @@ namespace metricDimensionApp
                 }
                 else if (canm[mincan] < nm)
                 {
-                    po = true;
+                    changed = true;
                     y[j] = false;
                     y[can[mincan]] = true;
                     w[i] = can[mincan];
@@ -641,11 +641,11 @@ namespace metricDimensionApp
                     nm = canm[mincan];
                 }
             }
-            if (po)
+            if (changed)
             {
                 Evaluate();
             }
-            return po;
+            return changed;
         }
 
         // Solution code is a string in form "i1,i2,...,ik" where ij is
