@@ -25,16 +25,16 @@ namespace metricDimensionApp
         // Indices of vertecies in sorted order
         private int[] sv;
 
-        // //Number of candidates
+        // Number of candidates
         private int ncan;
 
-        // //Candidate indices
+        // Candidate indices
         private int[] can;
 
-        // //Number of perfect nondimentioned pairs if candidate replaces the one in set
+        // Number of perfect nondimentioned pairs if candidate replaces the one in set
         private int[] canm;
 
-        // //Index of minimal candidate
+        // Index of minimal candidate
         private int mincan;
 
         // Solution vector representation, true if vertex is in resolving set
@@ -512,10 +512,10 @@ namespace metricDimensionApp
                 list.RemoveAt(num);
             }
 
-            // Sort usedd by randPerm
+            // Sort usedArray by randPerm
             Array.Sort(usedArray, (x, y) => randPerm[x].CompareTo(randPerm[y]));
 
-            // Sort notUsedd by randPerm
+            // Sort notUsedArray by randPerm
             Array.Sort(notUsedArray, (x, y) => randPerm[x].CompareTo(randPerm[y]));
           
 
